@@ -1,0 +1,8 @@
+namespace GTAStoriesTex.Chk
+{
+    public enum Platform
+    {
+        PSP,
+        PS2
+    }
+}
