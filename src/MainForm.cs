@@ -774,8 +774,13 @@ namespace GTAStoriesTex
 
 		public void SetDisplayImage(Image image)
 		{
+			Image previous = _selectedImage;
 			_selectedImage = image;
 			RepositionDisplayImage();
+			if (previous != null)
+			{
+				previous.Dispose();
+			}
 		}
 
 		public void UpdateForZoom()
@@ -875,7 +880,13 @@ namespace GTAStoriesTex
 			{
 				image = new Bitmap(image, targetWidth, targetHeight);
 			}
+			Image previous = _imagePictureBox.Image;
 			_imagePictureBox.Image = image;
+			// The image shown before is disposed, unless it is still the selected one.
+			if (previous != null && previous != image && previous != _selectedImage)
+			{
+				previous.Dispose();
+			}
 
 			_imageContainerPanel.Visible = true;
 		}

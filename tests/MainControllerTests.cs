@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.IO;
 using System.Windows.Forms;
@@ -66,11 +67,14 @@ namespace GTAStoriesTex.Tests
 			}
 			Assert.Equal(8, _controller.ZoomFactor);
 			Assert.Equal(new Size(128, 64), Shown.Size);
+			Bitmap scaled = Shown;
 			for (int i = 0; i < 6; i++)
 			{
 				_controller.ZoomOut();
 			}
 			Assert.Equal(0.25f, _controller.ZoomFactor);
+			// The replaced scaled copy is disposed.
+			Assert.Throws<ArgumentException>(() => scaled.Width);
 			_controller.ResetZoom();
 			Assert.Equal(1, _controller.ZoomFactor);
 			Assert.Equal(new Size(16, 8), Shown.Size);
