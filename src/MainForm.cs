@@ -619,6 +619,7 @@ namespace GTAStoriesTex
 					SystemColors.Highlight, SystemColors.HotTrack,
 					LinearGradientMode.Horizontal);
 				graphics.FillRectangle(highlight, e.Bounds);
+				highlight.Dispose();
 			}
 			else
 			{
@@ -651,6 +652,7 @@ namespace GTAStoriesTex
 				textX, textY + e.Bounds.Top + iconPadding);
 			graphics.DrawString(detailString, itemFont, itemTextBrush,
 				textX, textY + nameSize.Height + e.Bounds.Top + iconPadding);
+			nameFont.Dispose();
 		}
 
 		private void AddExportAllFormat(String formatName, int index)
