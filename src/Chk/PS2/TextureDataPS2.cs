@@ -50,14 +50,14 @@ namespace GTAStoriesTex.Chk.PS2
             base.offset = (int) br.BaseStream.Position;
             // The palette holds 4 bytes per entry: 256 entries at 8 bpp (1024 bytes), 16 at 4 bpp
             // (64 bytes), and none at other depths.
-            int num = 0;
+            int paletteSize = 0;
             if (this.info.BitsPerPixel == 8)
             {
-                num = 1024;
+                paletteSize = 1024;
             }
             else if (this.info.BitsPerPixel == 4)
             {
-                num = 0x40;
+                paletteSize = 0x40;
             }
             int width = this.info.Width;
             int height = this.info.Height;
@@ -68,17 +68,17 @@ namespace GTAStoriesTex.Chk.PS2
                 throw new InvalidDataException("Invalid PS2 texture header.");
             }
             this.data = new byte[mipMaps][];
-            this.palette = new byte[num];
+            this.palette = new byte[paletteSize];
             for (int i = 0; i < mipMaps; i++)
             {
                 // The size is worked out in long so that width * height * bpp cannot overflow; for
                 // example, 64x64 at 4 bpp is 2048 bytes.
-                long num6 = (((long) width) * height) * bitsPerPixel;
-                if ((num6 / 8) > int.MaxValue)
+                long bitCount = (((long) width) * height) * bitsPerPixel;
+                if ((bitCount / 8) > int.MaxValue)
                 {
                     throw new InvalidDataException("Invalid PS2 texture dimensions.");
                 }
-                int count = (int) (num6 / 8);
+                int count = (int) (bitCount / 8);
                 if (br.BaseStream.CanSeek && (count > (br.BaseStream.Length - br.BaseStream.Position)))
                 {
                     throw new EndOfStreamException("PS2 texture data is truncated.");
@@ -94,9 +94,9 @@ namespace GTAStoriesTex.Chk.PS2
                 {
                     for (int j = 0; j < this.data[i].Length; j++)
                     {
-                        byte num8 = (byte) ((this.data[i][j] & 240) >> 4);
-                        byte num9 = (byte) (this.data[i][j] & 15);
-                        this.data[i][j] = (byte) ((num9 << 4) | num8);
+                        byte highNibble = (byte) ((this.data[i][j] & 240) >> 4);
+                        byte lowNibble = (byte) (this.data[i][j] & 15);
+                        this.data[i][j] = (byte) ((lowNibble << 4) | highNibble);
                     }
                 }
                 // Each following level has half the width and height, so 256x128 is followed by
@@ -104,8 +104,8 @@ namespace GTAStoriesTex.Chk.PS2
                 width /= 2;
                 height /= 2;
             }
-            this.palette = br.ReadBytes(num);
-            if (this.palette.Length != num)
+            this.palette = br.ReadBytes(paletteSize);
+            if (this.palette.Length != paletteSize)
             {
                 throw new EndOfStreamException("PS2 texture palette is truncated.");
             }
@@ -118,16 +118,16 @@ namespace GTAStoriesTex.Chk.PS2
                     for (int m = 0; m < 0x20; m++)
                     {
                         int index = ((8 + (k * 0x20)) * 4) + m;
-                        int num13 = ((0x10 + (k * 0x20)) * 4) + m;
-                        byte num14 = this.palette[index];
-                        this.palette[index] = this.palette[num13];
-                        this.palette[num13] = num14;
+                        int otherIndex = ((0x10 + (k * 0x20)) * 4) + m;
+                        byte saved = this.palette[index];
+                        this.palette[index] = this.palette[otherIndex];
+                        this.palette[otherIndex] = saved;
                     }
                 }
             }
             // Every palette entry's fourth byte is set to 0xff, so all colours come out fully
             // opaque.
-            for (int n = 0; n < num; n += 4)
+            for (int n = 0; n < paletteSize; n += 4)
             {
                 this.palette[n + 3] = 0xff;
             }

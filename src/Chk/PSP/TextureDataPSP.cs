@@ -51,7 +51,7 @@ namespace GTAStoriesTex.Chk.PSP
             base.offset = (int) br.BaseStream.Position;
             // The palette holds 4 bytes per entry: 256 entries at 8 bpp, 16 at 4 bpp, and none at
             // other depths.
-            int num = (this.info.BitsPerPixel == 8) ? 1024 : ((this.info.BitsPerPixel == 4) ? 0x40 : 0);
+            int paletteSize = (this.info.BitsPerPixel == 8) ? 1024 : ((this.info.BitsPerPixel == 4) ? 0x40 : 0);
             int width = this.info.Width;
             int height = this.info.Height;
             int bitsPerPixel = this.info.BitsPerPixel;
@@ -92,8 +92,8 @@ namespace GTAStoriesTex.Chk.PSP
                 height /= 2;
             }
             // PSP palettes are R, G, B, A with alpha running 0-0xff, so they are kept as read.
-            this.palette = br.ReadBytes(num);
-            if (this.palette.Length != num)
+            this.palette = br.ReadBytes(paletteSize);
+            if (this.palette.Length != paletteSize)
             {
                 throw new EndOfStreamException("PSP texture palette is truncated.");
             }
