@@ -820,13 +820,13 @@ namespace GTAStoriesTex
 			{
 				horizontalScrollPercent
 					= (float)_imageContainerPanel.HorizontalScroll.Value
-					/ (float)_imageContainerPanel.HorizontalScroll.Maximum;
+					/ _imageContainerPanel.HorizontalScroll.Maximum;
 			}
 			if (_imageContainerPanel.VerticalScroll.Maximum > 0)
 			{
 				verticalScrollPercent
 					= (float)_imageContainerPanel.VerticalScroll.Value
-					/ (float)_imageContainerPanel.VerticalScroll.Maximum;
+					/ _imageContainerPanel.VerticalScroll.Maximum;
 			}
 
 			// Reset the scrollbars by setting AutoScroll to false and back
