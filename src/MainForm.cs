@@ -22,13 +22,13 @@ namespace GTAStoriesTex
 		private ToolStripContainer _tsContainer;
 		private MenuStrip _tsMenu;
 		private ToolStrip _tsTool;
-		private ToolStripButton _toolOpenPSP;
+		private ToolStripButton _toolOpen;
 		private ToolStripButton _toolSave;
 		private ToolStripSeparator _toolSep1;
 		private ToolStripButton _toolImport;
 		private ToolStripButton _toolExport;
 		private ToolStripMenuItem _file;
-		private ToolStripMenuItem _fileOpenPSP;
+		private ToolStripMenuItem _fileOpen;
 		private ToolStripMenuItem _fileSave;
 		private ToolStripSeparator _fileSep;
 		private ToolStripMenuItem _fileExit;
@@ -104,7 +104,7 @@ namespace GTAStoriesTex
 			_platformImage = new PictureBox();
 			_tsMenu = new MenuStrip();
 			_file = new ToolStripMenuItem();
-			_fileOpenPSP = new ToolStripMenuItem();
+			_fileOpen = new ToolStripMenuItem();
 			_fileSave = new ToolStripMenuItem();
 			_fileSep = new ToolStripSeparator();
 			_fileExit = new ToolStripMenuItem();
@@ -129,7 +129,7 @@ namespace GTAStoriesTex
 			_helpSep = new ToolStripSeparator();
 			_helpAbout = new ToolStripMenuItem();
 			_tsTool = new ToolStrip();
-			_toolOpenPSP = new ToolStripButton();
+			_toolOpen = new ToolStripButton();
 			_toolSave = new ToolStripButton();
 			_toolSep1 = new ToolStripSeparator();
 			_toolImport = new ToolStripButton();
@@ -276,18 +276,18 @@ namespace GTAStoriesTex
 			_tsMenu.Text = "menuStrip1";
 
 			// _file
-			_file.DropDownItems.AddRange(new ToolStripItem[] { _fileOpenPSP, _fileSave, _fileSep, _fileExit });
+			_file.DropDownItems.AddRange(new ToolStripItem[] { _fileOpen, _fileSave, _fileSep, _fileExit });
 			_file.Name = "_file";
 			_file.Size = new Size(37, 20);
 			_file.Text = "&File";
 
-			// _fileOpenPSP
-			_fileOpenPSP.Image = Resources.Open;
-			_fileOpenPSP.Name = "_fileOpenPSP";
-			_fileOpenPSP.ShortcutKeys = Keys.Control | Keys.O;
-			_fileOpenPSP.Size = new Size(155, 22);
-			_fileOpenPSP.Text = "&Open...";
-			_fileOpenPSP.Click += Command_Open;
+			// _fileOpen
+			_fileOpen.Image = Resources.Open;
+			_fileOpen.Name = "_fileOpen";
+			_fileOpen.ShortcutKeys = Keys.Control | Keys.O;
+			_fileOpen.Size = new Size(155, 22);
+			_fileOpen.Text = "&Open...";
+			_fileOpen.Click += Command_Open;
 
 			// _fileSave
 			_fileSave.Image = (Image)resources.GetObject("_fileSave.Image");
@@ -434,21 +434,21 @@ namespace GTAStoriesTex
 			// _tsTool
 			_tsTool.Dock = DockStyle.None;
 			_tsTool.GripStyle = ToolStripGripStyle.Hidden;
-			_tsTool.Items.AddRange(new ToolStripItem[] { _toolOpenPSP, _toolSave, _toolSep1, _toolImport, _toolExport });
+			_tsTool.Items.AddRange(new ToolStripItem[] { _toolOpen, _toolSave, _toolSep1, _toolImport, _toolExport });
 			_tsTool.Location = new Point(3, 24);
 			_tsTool.Name = "_tsTool";
 			_tsTool.Size = new Size(175, 46);
 			_tsTool.TabIndex = 1;
 
-			// _toolOpenPSP
-			_toolOpenPSP.Image = Resources.Open;
-			_toolOpenPSP.ImageScaling = ToolStripItemImageScaling.None;
-			_toolOpenPSP.ImageTransparentColor = Color.Magenta;
-			_toolOpenPSP.Name = "_toolOpenPSP";
-			_toolOpenPSP.Size = new Size(40, 43);
-			_toolOpenPSP.Text = "Open";
-			_toolOpenPSP.TextImageRelation = TextImageRelation.ImageAboveText;
-			_toolOpenPSP.Click += Command_Open;
+			// _toolOpen
+			_toolOpen.Image = Resources.Open;
+			_toolOpen.ImageScaling = ToolStripItemImageScaling.None;
+			_toolOpen.ImageTransparentColor = Color.Magenta;
+			_toolOpen.Name = "_toolOpen";
+			_toolOpen.Size = new Size(40, 43);
+			_toolOpen.Text = "Open";
+			_toolOpen.TextImageRelation = TextImageRelation.ImageAboveText;
+			_toolOpen.Click += Command_Open;
 
 			// _toolSave
 			_toolSave.Image = (Image)resources.GetObject("_toolSave.Image");
